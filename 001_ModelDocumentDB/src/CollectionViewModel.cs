@@ -132,7 +132,7 @@ namespace Model.DocumentDB
             return list;
         }
 
-        private string Serialize(JsonSerializable serializable)
+        internal string Serialize(JsonSerializable serializable)
         {
             using (var stream = new MemoryStream())
             {

@@ -72,7 +72,8 @@ namespace Model.DocumentDB
 				throw new ArgumentNullException("authKey");
 			}
 
-			Uri endpoint = new Uri("https://" + id + ".documents.azure.com:443/");
+			// DOCUMENTDB_ENDPOINT, when set, is the service endpoint for every account.
+			Uri endpoint = new Uri(Environment.GetEnvironmentVariable("DOCUMENTDB_ENDPOINT") ?? "https://" + id + ".documents.azure.com:443/");
 			return new DocumentClient(endpoint, authKey);
 		}
 	}

@@ -3,6 +3,21 @@ using System.Threading.Tasks;
 
 namespace Model.DocumentDB
 {
+    /// <summary>
+    /// A folder node in the browser tree, shown under its display name.
+    /// </summary>
+    public abstract class FolderViewModel
+    {
+        protected FolderViewModel(string displayName)
+        {
+            DisplayName = displayName;
+        }
+
+        public string DisplayName { get; private set; }
+
+        public abstract Task EnsureLoadedAsync();
+    }
+
     public class FolderViewModel<T> : FolderViewModel, IRefreshable
     {
         public FolderViewModel(string displayName, LoadableCollection<T> folderContent)
@@ -41,5 +56,23 @@ namespace Model.DocumentDB
                 return FolderContent.EnsureLoadedAsync();
             }
         }
+    }
+
+    /// <summary>
+    /// A folder that belongs to a parent node; the selection flags tell folders apart by these
+    /// type arguments.
+    /// </summary>
+    public class FolderViewModel<T, PARENT> : FolderViewModel<T>
+    {
+        public FolderViewModel(PARENT parent, string displayName, bool documentsAreEditable, LoadableCollection<T> folderContent)
+            : base(displayName, folderContent)
+        {
+            Parent = parent;
+            DocumentsAreEditable = documentsAreEditable;
+        }
+
+        public PARENT Parent { get; private set; }
+
+        public bool DocumentsAreEditable { get; private set; }
     }
 }
