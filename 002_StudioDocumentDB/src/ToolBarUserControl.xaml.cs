@@ -17,25 +17,18 @@ namespace Studio.DocumentDB
             InitializeComponent();
         }
 
-        /// <summary>
-        /// An async void event handler: exceptions thrown outside a try block go to the dispatcher
-        /// rather than to a caller.
-        /// </summary>
-        private async void Connect_Click(object sender, RoutedEventArgs e)
+        private void Connect_Click(object sender, RoutedEventArgs e)
         {
             StudioViewModel sm = this.DataContext as StudioViewModel;
             if (sm == null) return;
 
             AccountCredentialsWindow ac = new AccountCredentialsWindow();
+            ac.Studio = sm;
             ac.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             ac.Owner = Window.GetWindow(this);
-            if (ac.ShowDialog() == true)
-            {
-                sm.Accounts.AddAccount(ac.Account);
-                // The credential list is saved only after a confirmed dialog, so cancelling leaves
-                // the stored accounts unchanged.
-                await sm.Accounts.SaveAsync();
-            }            
+            // The dialog checks, adds and saves the account on OK, so cancelling leaves the stored
+            // accounts unchanged.
+            ac.ShowDialog();
         }
 
         private async void Refresh_Click(object sender, RoutedEventArgs e)

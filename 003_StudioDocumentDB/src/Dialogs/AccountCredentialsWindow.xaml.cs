@@ -129,7 +129,7 @@ namespace Studio.DocumentDB.Dialogs
             await account.IsValidAsync();
             // The account is added only after IsValidAsync completes without throwing, so an
             // account that fails the check is never added or saved.
-            this.Studio.Accounts.Add(account);
+            this.Studio.Accounts.AddAccount(account);
             await this.Studio.Accounts.SaveAsync();
         }
 
