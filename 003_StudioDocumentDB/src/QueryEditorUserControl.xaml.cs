@@ -29,7 +29,7 @@ namespace Studio.DocumentDB
         /// <param name="e">Event arguments.</param>
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (object.Equals(e.NewValue, Visibility.Visible))
+            if (object.Equals(e.NewValue, true))
             {
                 // The query editor should be visible only if specific collection is selected.
                 if (!(this.DataContext is CollectionViewModel))

@@ -34,6 +34,9 @@ namespace Studio.DocumentDB.Dialogs
             // activation and not in the constructor.
             if (this.WaitingTask == null) { throw new ArgumentNullException("WaitingTask is null"); }
 
+            // Activated fires again whenever the user returns to the window; the wait runs once.
+            this.Activated -= this.Window_Activated;
+
             // Disable window.
             var originalState = this.Owner.IsEnabled;
             // The owner's earlier enabled state is restored afterwards, rather than the owner
