@@ -65,7 +65,7 @@ namespace Model.DocumentDB
         /// <summary>
         /// Notified with every SelectedValue change, since each flag is computed from it.
         /// </summary>
-        public bool IsRefreshableSelected => SelectedValue as IRefreshable != null;
+        public bool IsRefreshableSelected => SelectedValue is IRefreshable;
         /// <summary>
         /// Exact type match: a subclass of a listed type sets none of these flags.
         /// </summary>
@@ -89,9 +89,10 @@ namespace Model.DocumentDB
             // Produces one account element per item carrying id and authKey attributes, in
             // collection order.
             IEnumerable<XElement> accountsList =
-                from a in this.Select(a => new {a, id = new XAttribute("id", a.Id)})
-                    .Select(a => new {a, authKey = new XAttribute("authKey", a.a.AuthKey) })
-                select new XElement(ns + "account", a.a.id, a.authKey);
+                from a in this
+                let id = new XAttribute("id", a.Id)
+                let authKey = new XAttribute("authKey", a.AuthKey)
+                select new XElement(ns + "account", id, authKey);
             var doc = new XDocument(
                 new XElement(ns + "studio",
                     new XElement(ns + "accounts", accountsList)));
@@ -123,10 +124,12 @@ namespace Model.DocumentDB
                     IEnumerable<XElement> accountsList =
                         doc.Element(ns + "studio").Element(ns + "accounts").Elements(ns + "account");
                     // Accounts are sorted by Id on load, so the order on disk doesn't matter.
-                    return (from a in accountsList.Select(e => new {e, id = e.Attribute("id").Value})
-                        select new {a, authKey = a.e.Attribute("authKey").Value}).Select(
-                            a => new {a, model = new AccountViewModel(a.a.id, a.authKey, parent)})
-                        .OrderBy(a => a.model.Id).Select(a => a.model).ToArray();
+                    return (from e in accountsList
+                        let id = e.Attribute("id").Value
+                        let authKey = e.Attribute("authKey").Value
+                        let model = new AccountViewModel(id, authKey, parent)
+                        orderby model.Id
+                        select model).ToArray();
                 }
                 else
                 {

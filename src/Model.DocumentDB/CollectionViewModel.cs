@@ -65,10 +65,10 @@ namespace Model.DocumentDB
             return new LoadableCollection<CollectionViewModel>(
                 async () =>
                 {
-                    // Each collection is paired with a view model before sorting; only the view
-                    // models are returned, ordered by collection id.
-                    var collections = (await client.ReadDocumentCollectionFeedAsync(collectionsLink)).Select(collection => new { model = collection, viewModel = new CollectionViewModel(client, collection, parent) });
-                    return collections.OrderBy(it => it.viewModel.Name).Select(it => it.viewModel);
+                    // Each collection gets a view model; the view models are returned ordered by
+                    // collection id.
+                    var collections = await client.ReadDocumentCollectionFeedAsync(collectionsLink);
+                    return collections.Select(collection => new CollectionViewModel(client, collection, parent)).OrderBy(viewModel => viewModel.Name);
                 });
         }
 
@@ -121,11 +121,11 @@ namespace Model.DocumentDB
             {
                 var results = await query.ExecuteNextAsync();
 
-                foreach (object result in results.Cast<object>())
+                foreach (object result in results)
                 {
                     // Result numbers are 1-based and count across all pages, so the first result
                     // of the second page follows the last of the first.
-                    list.Add(new QueryResultViewModel(list.Count() + 1, result.ToString()));
+                    list.Add(new QueryResultViewModel(list.Count + 1, result.ToString()));
                 }
             }
 
