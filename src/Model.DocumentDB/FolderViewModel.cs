@@ -44,8 +44,8 @@ namespace Model.DocumentDB
             if (FolderContent.IsLoading)
             {
                 // Returns an already completed task so callers can await it, but nothing is
-                // refreshed; the value 42 is ignored because callers only see a plain Task.
-                return Task.FromResult(42); // Don't allow refresh while loading...
+                // refreshed.
+                return Task.CompletedTask; // Don't allow refresh while loading...
             }
             else if (FolderContent.IsLoaded || FolderContent.HasError)
             {

@@ -22,8 +22,7 @@ namespace Model.DocumentDB
 
         public static LoadableCollection<T> CreateEmpty()
         {
-            Func<Task<IEnumerable<T>>> loader = () => Task.FromResult((IEnumerable<T>) new T[0]);
-            var empty = new LoadableCollection<T>(loader);
+            var empty = new LoadableCollection<T>(() => Task.FromResult((IEnumerable<T>) new T[0]));
             // Completes synchronously because the loader returns a finished task, so the result is
             // already in the loaded state.
             empty.RefreshAsync().Wait();

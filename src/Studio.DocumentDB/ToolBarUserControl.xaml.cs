@@ -89,9 +89,8 @@ namespace Studio.DocumentDB
 
             AccountViewModel av = accountQ.First();
 
-            MessageBoxResult result;
             // A reply of No, or closing the box, leaves the database untouched.
-            result = MessageBox.Show(Window.GetWindow(this), "How you sure you want to destroy database '" + db.Name + "'?",
+            MessageBoxResult result = MessageBox.Show(Window.GetWindow(this), "How you sure you want to destroy database '" + db.Name + "'?",
                 "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result != MessageBoxResult.Yes) return;
 
@@ -150,8 +149,7 @@ namespace Studio.DocumentDB
 
             DatabaseViewModel db = dbQ.First();
 
-            MessageBoxResult result;
-            result = MessageBox.Show(Window.GetWindow(this), "How you sure you want to destroy collection '" + collection.Name + "'?",
+            MessageBoxResult result = MessageBox.Show(Window.GetWindow(this), "How you sure you want to destroy collection '" + collection.Name + "'?",
                 "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result != MessageBoxResult.Yes) return;
 
